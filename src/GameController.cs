@@ -276,6 +276,8 @@ public class GameController : MonoBehaviour {
 				PlayerPrefs.SetString("curItem", recipe.nameRecipe);
 				PlayerPrefs.Save();
 
+				_currentTime = 0;
+
 				switch (_variantWork) {
 					case VariantWork.Melting:
 						_meltingState = MeltingState.OreMelting;

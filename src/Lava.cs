@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Lava : MonoBehaviour {
+	public void StartLavaFalling() {
+		gameObject.SetActive(true);
+	}
+}
