@@ -104,10 +104,12 @@ public class Player {
 		// Recipe i, on machine i, makes item i + 1 from item i; level i opens it.
 		string[] names = { "Ore", "Steel", "Plate", "Tank" };
 
+		int[] prices = { 5, 15, 40, 100 };
+
 		for (int i = 0; i < names.Length; i++) {
 			GameObject storageObj = new GameObject { name = names[i] };
 
-			Item item = new Item { Name = names[i], Icon = new Sprite { name = names[i] }, storageObj = storageObj, countText = storageObj.AddComponent<Text>() };
+			Item item = new Item { Name = names[i], price = prices[i], Icon = new Sprite { name = names[i] }, storageObj = storageObj, countText = storageObj.AddComponent<Text>() };
 
 			storageObj.AddComponent<Image>().sprite = item.Icon;
 
@@ -170,8 +172,8 @@ public class Player {
 
 	/// <summary>
 	/// One tap: "recipe Steel" presses an open recipe's button, "hold d" holds a key for a frame,
-	/// and anything else calls the controller's handler of that name, with its argument if one
-	/// follows.
+	/// sell, buy and order press the dialogs' buttons, and anything else calls the controller's
+	/// handler of that name, with its argument if one follows.
 	/// </summary>
 	public void Tap(string line) {
 		string[] words = line.Split(' ', 2);
@@ -184,6 +186,12 @@ public class Player {
 		}
 		else if (words[0] == "hold")
 			Input.heldKey = words[1];
+		else if (words[0] == "sell")
+			game.SellDialogWindow.OnSellClick();
+		else if (words[0] == "buy")
+			game.ShopDialogWindow.OnBuyClick();
+		else if (words[0] == "order")
+			game.OrderDialogWindow.OnSellClick();
 		else
 			typeof(GameController).GetMethod(words[0]).Invoke(game, words.Skip(1).ToArray());
 

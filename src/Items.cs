@@ -26,6 +26,7 @@ public class Item {
 	public Sprite Icon;
 	public GameObject storageObj;
 	public Text countText;
+	public int price;
 	public bool isSave = true;
 
 	public int StorageCount { get; protected set; }

@@ -186,4 +186,80 @@ public class GameTests {
 		Assert.NotSame(before, player.game);
 		Assert.Equal((50, false), (player.game.Coins, PlayerPrefs.HasKey("coins")));
 	}
+
+	[Fact]
+	public void SellsFromStorageUnlessNoneIsLeft() {
+		PlayerPrefs.SetInt("OreItem", 1);
+
+		Player player = new Player(1);
+
+		GameController game = player.game;
+
+		player.Tap("OpenSellItemDialogWindow Ore");
+		player.Tap("sell");
+
+		Assert.Equal((55, 55, 0, 0f), (game.Coins, PlayerPrefs.GetInt("coins"), Items.GetItem("Ore").StorageCount, game.SellDialogWindow.canvasGroup.alpha));
+
+		player.Tap("OpenSellItemDialogWindow Ore");
+		player.Tap("sell");
+
+		Assert.Equal((55, 0, 1f), (game.Coins, Items.GetItem("Ore").StorageCount, game.SellDialogWindow.canvasGroup.alpha));
+	}
+
+	[Fact]
+	public void BuysInTheShopUnlessCoinsAreShort() {
+		PlayerPrefs.SetInt("coins", 20);
+
+		Player player = new Player(1);
+
+		GameController game = player.game;
+
+		player.Tap("OpenShopItemDialogWindow Steel");
+		player.Tap("buy");
+
+		Assert.Equal((5, 1, 1, 0f), (game.Coins, Items.GetItem("Steel").StorageCount, PlayerPrefs.GetInt("SteelItem"), game.ShopDialogWindow.canvasGroup.alpha));
+
+		player.Tap("OpenShopItemDialogWindow Steel");
+		player.Tap("buy");
+
+		Assert.Equal((5, 1, 1f), (game.Coins, Items.GetItem("Steel").StorageCount, game.ShopDialogWindow.canvasGroup.alpha));
+	}
+
+	[Fact]
+	public void FillsAnOrderThenDrawsTheNextAfterTheWaitAcrossRestarts() {
+		PlayerPrefs.SetInt("lvl", 2);
+
+		Player player = new Player(0.25f);
+
+		GameController game = player.game;
+
+		player.Frame();
+
+		Item item = Items.GetItem(PlayerPrefs.GetString("OrderItem"));
+
+		player.Tap("OnOrderOpen");
+		player.Tap("order");
+
+		Assert.Equal((50, "true", 1f), (game.Coins, PlayerPrefs.GetString("isOrder"), game.OrderCG.alpha));
+
+		item.SetStorageCount(1);
+
+		player.Tap("order");
+
+		Assert.Equal((50 + item.price, 0, "orderBtnClose", 0f), (game.Coins, item.StorageCount, game.orderBtnAnim.triggers.Last(), game.OrderCG.alpha));
+
+		player = new Player(0.25f);
+
+		player.Frame();
+
+		Assert.Equal((false, 0), (player.game.isOrder, player.game.orderBtnAnim.triggers.Count));
+
+		player.Play(2.1f);
+
+		Assert.Equal(("orderBtnOpen", "true"), (player.game.orderBtnAnim.triggers.Single(), PlayerPrefs.GetString("isOrder")));
+
+		player = new Player(0.25f);
+
+		Assert.Equal((true, "orderBtnOpen"), (player.game.isOrder, player.game.orderBtnAnim.triggers.Single()));
+	}
 }
