@@ -193,7 +193,7 @@ public class Player {
 		else if (words[0] == "order")
 			game.OrderDialogWindow.OnSellClick();
 		else
-			typeof(GameController).GetMethod(words[0]).Invoke(game, words.Skip(1).ToArray());
+			(typeof(GameController).GetMethod(words[0]) ?? throw new ArgumentException("no tap " + words[0])).Invoke(game, words.Skip(1).ToArray());
 
 		Frame();
 

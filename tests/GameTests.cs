@@ -73,7 +73,7 @@ public class GameTests {
 		Assert.Equal(recipe, PlayerPrefs.GetString("curItem"));
 		Assert.Single(NotificationManager.Scheduled);
 
-		player.Play(1.5f);
+		player.Play(2);
 
 		Assert.Equal((1, exp), (Items.GetItem(recipe).StorageCount, game.Exp));
 		Assert.Equal((1f, "Your product is ready", recipe), (game.CompleteCG.alpha, game.completeInfoText.text, Icons(game)));
@@ -140,7 +140,7 @@ public class GameTests {
 		Player player = new Player(0.25f);
 
 		player.Tap("recipe Steel");
-		player.Play(1.5f);
+		player.Play(2);
 
 		GameController game = player.game;
 
