@@ -211,12 +211,10 @@ public class Player {
 
 		s.AppendLine();
 
-		Transform icons = game.completeContainer.transform;
-
 		Show(s, game.ReciepeCG, game.recipesLabelText.text, game.Levels.SelectMany(l => l.openRecipes).Where(o => o.activeSelf).Select(o => o.name));
 		Show(s, game.StorageCG, game.storageLabelText.text, game.items.ItemsList.Where(i => i.storageObj.activeSelf).Select(i => i.Name + " " + i.countText.text));
 		Show(s, game.ShopCG, game.shopButtonText.text, game.Levels.SelectMany(l => l.openShopElements).Where(o => o.activeSelf).Select(o => o.name));
-		Show(s, game.CompleteCG, game.completeLabelText.text + " " + game.completeInfoText.text, Enumerable.Range(0, icons.childCount).Select(i => "icon " + icons.GetChild(i).gameObject.GetComponent<Image>().sprite.name));
+		Show(s, game.CompleteCG, game.completeLabelText.text + " " + game.completeInfoText.text, Icons().Select(name => "icon " + name));
 		Show(s, game.SellDialogWindow.canvasGroup, game.sellButtonText.text, new[] { game.SellDialogWindow.nameText.text });
 		Show(s, game.ShopDialogWindow.canvasGroup, game.buyButtonText.text, new[] { game.ShopDialogWindow.nameText.text });
 		Show(s, game.OrderCG, "Order", new[] { game.OrderDialogWindow.nameText.text });
@@ -228,6 +226,15 @@ public class Player {
 			s.AppendLine($"notification in {n.delay.TotalSeconds:0} s: {n.title}: {n.message}");
 
 		return s.ToString();
+	}
+
+	/// <summary>
+	/// The names of the icons in the complete panel.
+	/// </summary>
+	public IEnumerable<string> Icons() {
+		Transform icons = game.completeContainer.transform;
+
+		return Enumerable.Range(0, icons.childCount).Select(i => icons.GetChild(i).gameObject.GetComponent<Image>().sprite.name);
 	}
 
 	protected static void Show(StringBuilder s, CanvasGroup panel, string title, IEnumerable<string> content) {

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
@@ -198,8 +199,8 @@ namespace UnityEngine {
 					_values = new Dictionary<string, string>();
 
 					if (File.Exists(path))
-						foreach (string line in File.ReadAllLines(path))
-							_values[line.Split('=', 2)[0]] = line.Split('=', 2)[1];
+						foreach (string[] pair in File.ReadAllLines(path).Select(line => line.Split('=', 2)))
+							_values[pair[0]] = pair[1];
 				}
 
 				return _values;

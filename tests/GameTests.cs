@@ -19,12 +19,6 @@ public class GameTests {
 		NotificationManager.CancelAll();
 	}
 
-	static string Icons(GameController game) {
-		Transform icons = game.completeContainer.transform;
-
-		return string.Join(", ", Enumerable.Range(0, icons.childCount).Select(i => icons.GetChild(i).gameObject.GetComponent<UnityEngine.UI.Image>().sprite.name));
-	}
-
 	// Every trigger set so far, each after the name of its animator.
 	static IEnumerable<string> Triggers(GameController game) {
 		IEnumerable<(string name, Animator animator)> animators = typeof(GameController).GetFields().Where(f => f.FieldType == typeof(Animator)).Select(f => (f.Name, (Animator)f.GetValue(game))).Append(("crane", game.crane.animator));
@@ -76,7 +70,7 @@ public class GameTests {
 		player.Play(2);
 
 		Assert.Equal((1, exp), (Items.GetItem(recipe).StorageCount, game.Exp));
-		Assert.Equal((1f, "Your product is ready", recipe), (game.CompleteCG.alpha, game.completeInfoText.text, Icons(game)));
+		Assert.Equal((1f, "Your product is ready", recipe), (game.CompleteCG.alpha, game.completeInfoText.text, string.Join(", ", player.Icons())));
 		Assert.Empty(NotificationManager.Scheduled);
 		Assert.False(game.timerText.gameObject.activeSelf);
 
@@ -146,7 +140,7 @@ public class GameTests {
 
 		Assert.Equal((2, 0, 2), (game.Lvl, game.Exp, PlayerPrefs.GetInt("lvl")));
 		Assert.True(game.Levels[1].openRecipes[0].activeSelf && game.Levels[1].openShopElements[0].activeSelf);
-		Assert.Equal(("You have reached level 2", "Plate"), (game.completeInfoText.text, Icons(game)));
+		Assert.Equal(("You have reached level 2", "Plate"), (game.completeInfoText.text, string.Join(", ", player.Icons())));
 	}
 
 	[Fact]
@@ -170,7 +164,7 @@ public class GameTests {
 
 		player.Tap("OnCompleteClose");
 
-		Assert.Equal((0f, 0f, ""), (game.ShopCG.alpha, game.CompleteCG.alpha, Icons(game)));
+		Assert.Equal((0f, 0f, ""), (game.ShopCG.alpha, game.CompleteCG.alpha, string.Join(", ", player.Icons())));
 	}
 
 	[Fact]
