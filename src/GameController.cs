@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -272,7 +273,7 @@ public class GameController : MonoBehaviour {
 
 				// The finish time and recipe name are saved before animating so Start can resume
 				// the job after a restart.
-				PlayerPrefs.SetString("dateTime", dateTime.ToString());
+				PlayerPrefs.SetString("dateTime", dateTime.ToString(CultureInfo.InvariantCulture));
 				PlayerPrefs.SetString("curItem", recipe.nameRecipe);
 				PlayerPrefs.Save();
 
@@ -407,9 +408,9 @@ public class GameController : MonoBehaviour {
 
 				ProcessTotalTimeCreated = recipeInfo.timeCreated;
 
-				// The value was written with DateTime.ToString() under the current culture, so it
-				// parses back only while the culture stays the same.
-				dateTime = Convert.ToDateTime(PlayerPrefs.GetString("dateTime"));
+				// The value is written and read in the invariant culture, so it still parses back
+				// after the device's region changes.
+				dateTime = Convert.ToDateTime(PlayerPrefs.GetString("dateTime"), CultureInfo.InvariantCulture);
 
 				timeSpan = new TimeSpan();
 
@@ -482,7 +483,7 @@ public class GameController : MonoBehaviour {
 			}
 			else {
 				isOrder = false;
-				timeToOrderCur = Convert.ToDateTime(PlayerPrefs.GetString("TimeToOrder"));
+				timeToOrderCur = Convert.ToDateTime(PlayerPrefs.GetString("TimeToOrder"), CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -646,6 +647,8 @@ public class GameController : MonoBehaviour {
 						break;
 				}
 
+				int lvl = Lvl;
+
 				Exp++;
 
 				// The finished item is looked up by the recipe name, so a recipe and its product
@@ -668,11 +671,9 @@ public class GameController : MonoBehaviour {
 
 				isEndAnim = false;
 
-				// Exp is usually above 0 just after Exp++, so the panel is skipped mainly when
-				// that increment just caused a level-up and reset Exp to 0; that level-up already
-				// opened its own panel. On the last level Exp stays 0 and the Lvl check still
-				// shows the panel.
-				if (Exp > 0 || Lvl == Levels.Count)
+				// The panel is skipped when Exp++ caused a level-up, which already opened its own
+				// panel.
+				if (Lvl == lvl)
 					OnCompleteOpen(CompInfoProductReady, item.Icon);
 			}
 		}

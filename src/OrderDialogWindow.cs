@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -14,7 +15,7 @@ public class OrderDialogWindow : SellDialogWindow {
 		game.timeToOrderCur = DateTime.Now.AddSeconds(game.timeToOrderStatic);
 
 		PlayerPrefs.SetString("isOrder", "false");
-		PlayerPrefs.SetString("TimeToOrder", game.timeToOrderCur.ToString());
+		PlayerPrefs.SetString("TimeToOrder", game.timeToOrderCur.ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.Save();
 
 		game.orderBtnAnim.SetTrigger(game.orderBtnClose);

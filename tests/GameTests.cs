@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -113,9 +114,14 @@ public class GameTests {
 	[InlineData("Steel", -1, "")]
 	public void ResumesAtThePhaseTheTimeLeftPicks(string recipe, double left, string triggers) {
 		PlayerPrefs.SetString("curItem", recipe);
-		PlayerPrefs.SetString("dateTime", DateTime.Now.AddSeconds(left).ToString());
+		PlayerPrefs.SetString("dateTime", DateTime.Now.AddSeconds(left).ToString(CultureInfo.InvariantCulture));
+
+		// The device's region has changed since the job was saved.
+		CultureInfo.CurrentCulture = new CultureInfo("en-GB");
 
 		Player player = new Player(2);
+
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
 		GameController game = player.game;
 
