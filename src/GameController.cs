@@ -628,9 +628,9 @@ public class GameController : MonoBehaviour {
 		// Completion happens only once both the last animation has ended and the saved deadline
 		// has passed.
 		if (isEndAnim) {
-			TimeSpan ddd = dateTime.Subtract(DateTime.Now);
+			TimeSpan timeLeft = dateTime.Subtract(DateTime.Now);
 
-			if (ddd.TotalSeconds <= 0) {
+			if (timeLeft.TotalSeconds <= 0) {
 				NotificationManager.CancelAll();
 
 				switch (_variantWork) {
