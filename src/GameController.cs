@@ -248,8 +248,6 @@ public class GameController : MonoBehaviour {
 
 				ProgressBar.Show();
 
-				timeSpan = new TimeSpan();
-
 				timeSpan = dateTime.Subtract(DateTime.Now);
 
 				timerText.text = ((int)timeSpan.TotalSeconds).ToString();
@@ -411,8 +409,6 @@ public class GameController : MonoBehaviour {
 				// The value is written and read in the invariant culture, so it still parses back
 				// after the device's region changes.
 				dateTime = Convert.ToDateTime(PlayerPrefs.GetString("dateTime"), CultureInfo.InvariantCulture);
-
-				timeSpan = new TimeSpan();
 
 				timeSpan = dateTime.Subtract(DateTime.Now);
 
