@@ -361,8 +361,8 @@ public class GameController : MonoBehaviour {
 		else 
 			Exp = 0;
 		
-		// isSave is cleared before loading counts, presumably so SetStorageCount does not write
-		// straight back.
+		// isSave is cleared before loading counts, so SetStorageCount does not write them straight
+		// back.
 		foreach(Item i in items.ItemsList) {
 			i.isSave = false;
 
